@@ -1,6 +1,8 @@
 // The host's part, which Unity and Mirror play in the real game: builds the scene that the scripts
 // expect, seats two players, clicks their summoners and runs the frames until the game ends.
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using Mirror;
 using UnityEngine;
@@ -35,8 +37,13 @@ public static class Example
         {
             MonoBehaviour.RunFrame(FrameTime);
         }
-        Console.WriteLine("Home lives " + GameManager.Instance.homeLives + ", mana " + home.identity.GetComponent<PlayerManager>().currentMana);
-        Console.WriteLine("Away lives " + GameManager.Instance.awayLives + ", mana " + away.identity.GetComponent<PlayerManager>().currentMana);
+        Report("Home", GameManager.Instance.homeLives, home, Spawner.homeEnemies);
+        Report("Away", GameManager.Instance.awayLives, away, Spawner.awayEnemies);
+    }
+
+    static void Report(string side, int lives, NetworkConnection player, List<GameObject> enemies)
+    {
+        Console.WriteLine(side + " lives " + lives + ", mana " + player.identity.GetComponent<PlayerManager>().currentMana + ", enemies on the field: " + string.Join(", ", enemies.Select(enemy => enemy.name).Distinct()));
     }
 
     // The player clicks the summoner that it owns.

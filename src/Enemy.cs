@@ -42,7 +42,7 @@ public class Enemy : NetworkBehaviour
         if (countdown <= 0f)
         {
             countdown = 0.5f;
-            health = health - 2f;
+            HandleHit(2f);
         }
         countdown -= Time.deltaTime;
     }

@@ -59,7 +59,7 @@ public class Spawner : NetworkBehaviour
     [Server]
     void Spawn()
     {
-        GameObject homeEnemy = GameObject.Instantiate(awayEnemyPrefab, homeSpawnPoint.position, homeSpawnPoint.rotation);
+        GameObject homeEnemy = GameObject.Instantiate(homeEnemyPrefab, homeSpawnPoint.position, homeSpawnPoint.rotation);
         GameObject awayEnemy = GameObject.Instantiate(awayEnemyPrefab, awaySpawnPoint.position, awaySpawnPoint.rotation);
 
         // The side must be set before StartMove, which reads it to pick the path.

@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using Mirror;
 using UnityEngine;
 using Xunit;
@@ -13,6 +16,23 @@ public class SceneTests
     {
         Example.BuildScene();
         MonoBehaviour.RunFrame(Example.FrameTime);
+    }
+
+    // Both players joined and the game on; returns the home and the away player.
+    static PlayerManager[] StartGame()
+    {
+        LoadScene();
+        NetworkConnection[] players = { Example.manager.JoinPlayer(), Example.manager.JoinPlayer() };
+        MonoBehaviour.RunFrame(Example.FrameTime);
+        return players.Select(player => player.identity.GetComponent<PlayerManager>()).ToArray();
+    }
+
+    static void Run(float seconds)
+    {
+        for (float time = 0f; time < seconds; time += Example.FrameTime)
+        {
+            MonoBehaviour.RunFrame(Example.FrameTime);
+        }
     }
 
     [Theory]
@@ -47,5 +67,95 @@ public class SceneTests
 
         MonoBehaviour.RunFrame(Example.FrameTime);
         Assert.True(GameManager.Instance.isGameOn);
+    }
+
+    [Fact]
+    public void WavesSpawnPairsFromEachSidesPrefab()
+    {
+        StartGame();
+        Example.spawner.timeBetweenWaves = 3f;
+        List<float> spawnTimes = new List<float>();
+        for (float time = Example.FrameTime; time < 19.9f; time += Example.FrameTime)
+        {
+            MonoBehaviour.RunFrame(Example.FrameTime);
+            while (spawnTimes.Count < Spawner.homeEnemies.Count)
+            {
+                spawnTimes.Add(time);
+            }
+        }
+
+        // Each wave begins timeBetweenWaves after the last began; waves 1 to 4 bring 5 pairs, 0.5 s
+        // apart, and from wave 5 on as many pairs as the wave's number. A wait may take a frame more.
+        float waveStart = 2f;
+        int i = 0;
+        for (int wave = 1; wave <= 6; wave++, i++)
+        {
+            Assert.InRange(spawnTimes[i], waveStart, waveStart + 0.05f);
+            waveStart = spawnTimes[i] + 3f;
+            for (int pair = 1; pair < Math.Max(5, wave); pair++, i++)
+            {
+                Assert.InRange(spawnTimes[i + 1] - spawnTimes[i], 0.5f, 0.55f);
+            }
+        }
+        Assert.Equal(i, spawnTimes.Count);
+        Assert.Equal(Spawner.homeEnemies, GameObject.FindGameObjectsWithTag("homeEnemy"));
+        Assert.Equal(Spawner.awayEnemies, GameObject.FindGameObjectsWithTag("awayEnemy"));
+        Assert.All(Spawner.homeEnemies, enemy => Assert.Equal("HomeEnemy", enemy.name));
+        Assert.All(Spawner.awayEnemies, enemy => Assert.Equal("AwayEnemy", enemy.name));
+        Assert.True(Vector3.Distance(Spawner.homeEnemies.Last().transform.position, HomeWaypoints.points[0].position) < 19.5f);
+        Assert.True(Vector3.Distance(Spawner.awayEnemies.Last().transform.position, AwayWaypoints.points[0].position) < 19.5f);
+    }
+
+    [Fact]
+    public void EnemiesAtPathEndCostLivesUntilASideLoses()
+    {
+        StringWriter output = new StringWriter();
+        Console.SetOut(output);
+        StartGame();
+        Run(2.1f);
+        GameObject first = Spawner.homeEnemies[0];
+        while (GameManager.Instance.homeLives == 3)
+        {
+            MonoBehaviour.RunFrame(Example.FrameTime);
+        }
+        Assert.True(first == null);
+        Assert.DoesNotContain(first, Spawner.homeEnemies);
+        Assert.Equal(2, GameManager.Instance.homeLives);
+
+        while (!Spawner.isGameEnded)
+        {
+            MonoBehaviour.RunFrame(Example.FrameTime);
+        }
+        Assert.Equal(0, GameManager.Instance.homeLives);
+        // The home player is told first, as it joined first.
+        Assert.Contains("Game ended You Lost" + Environment.NewLine + "Game ended You Won!", output.ToString());
+
+        // The wave under way ends; then nothing moves and no new wave comes.
+        Run(3f);
+        List<GameObject> left = Spawner.homeEnemies.Concat(Spawner.awayEnemies).ToList();
+        List<Vector3> places = left.Select(enemy => enemy.transform.position).ToList();
+        Run(12f);
+        Assert.All(Spawner.homeEnemies.Concat(Spawner.awayEnemies), enemy => Assert.Equal(places[left.IndexOf(enemy)], enemy.transform.position));
+    }
+
+    [Fact]
+    public void PoisonAloneKillsEnemyAndPaysItsSide()
+    {
+        PlayerManager home = StartGame()[0];
+        Run(2.1f);
+        Enemy enemy = Spawner.homeEnemies[0].GetComponent<Enemy>();
+        // The game's end holds the enemies still, so only poison hurts them.
+        GameManager.Instance.HandleGameEnd(true);
+        float time = 0f;
+        for (; enemy != null && time < 30f; time += Example.FrameTime)
+        {
+            MonoBehaviour.RunFrame(Example.FrameTime);
+            Assert.Equal(enemy.health / enemy.maxHealth, enemy.healthBar.fillAmount);
+        }
+
+        Assert.True(enemy == null);
+        Assert.InRange(time, 24.5f, 26.5f);
+        Assert.DoesNotContain(enemy.gameObject, Spawner.homeEnemies);
+        Assert.Equal(115, home.currentMana);
     }
 }
