@@ -59,6 +59,7 @@ public class BaseUnit : NetworkBehaviour
         if (bulletGO != null)
         {
             bullet.SetTarget(this.target);
+            bullet.SetDamage(this.attackDamage);
         }
 
         // Each client builds its own local copy of the projectile for display.
@@ -74,6 +75,7 @@ public class BaseUnit : NetworkBehaviour
         if (bulletGO != null)
         {
             bullet.SetTarget(this.target);
+            bullet.SetDamage(this.attackDamage);
         }
     }
 }

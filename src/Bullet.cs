@@ -13,6 +13,11 @@ public class Bullet : MonoBehaviour
         this.target = target;
     }
 
+    public void SetDamage(float damage)
+    {
+        this.damage = damage;
+    }
+
     // Start is called before the first frame update
     private void Start()
     {

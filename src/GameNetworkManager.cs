@@ -26,7 +26,7 @@ public class GameNetworkManager : NetworkManager
         base.OnServerAddPlayer(conn);
 
         // The first player gets the home summoner position, any later player the away one.
-        NetworkServer.Spawn(Instantiate(summonerPrefab, numPlayers == 1 ? homeSummonerLocation.position : awaySummonerLocation.position, numPlayers == 2 ? homeSummonerLocation.rotation : awaySummonerLocation.rotation), conn);
+        NetworkServer.Spawn(Instantiate(summonerPrefab, numPlayers == 1 ? homeSummonerLocation.position : awaySummonerLocation.position, numPlayers == 1 ? homeSummonerLocation.rotation : awaySummonerLocation.rotation), conn);
         if (numPlayers == 1)
         {
             PlayerManager player = conn.identity.gameObject.GetComponent<PlayerManager>();

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using Mirror;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 // The scripts keep static state: tests run one at a time, each on a fresh scene.
@@ -26,6 +27,8 @@ public class SceneTests
         MonoBehaviour.RunFrame(Example.FrameTime);
         return players.Select(player => player.identity.GetComponent<PlayerManager>()).ToArray();
     }
+
+    static Node[] TakenHomeNodes() => GameObject.FindGameObjectWithTag("homeNodes").GetComponentsInChildren<Node>().Where(node => node.GetUnit() != null).ToArray();
 
     static void Run(float seconds)
     {
@@ -60,8 +63,10 @@ public class SceneTests
         Assert.False(away.identity.GetComponent<PlayerManager>().isHomePlayer);
         Assert.Equal(2, summoners.Length);
         Assert.Equal(Example.homeSummonerSpot.position, summoners[0].transform.position);
+        Assert.Equal(Example.homeSummonerSpot.rotation, summoners[0].transform.rotation);
         Assert.Equal(home, summoners[0].GetComponent<SummonManager>().connectionToClient);
         Assert.Equal(Example.awaySummonerSpot.position, summoners[1].transform.position);
+        Assert.Equal(Example.awaySummonerSpot.rotation, summoners[1].transform.rotation);
         Assert.Equal(away, summoners[1].GetComponent<SummonManager>().connectionToClient);
         Assert.False(GameManager.Instance.isGameOn);
 
@@ -157,5 +162,74 @@ public class SceneTests
         Assert.InRange(time, 24.5f, 26.5f);
         Assert.DoesNotContain(enemy.gameObject, Spawner.homeEnemies);
         Assert.Equal(115, home.currentMana);
+    }
+
+    [Fact]
+    public void LeftClickSummonsUnitOnFreeNodeOfOwnSide()
+    {
+        PlayerManager home = StartGame()[0];
+        Example.Click(home.connectionToClient, PointerEventData.InputButton.Left);
+
+        Assert.Equal((90, 20), (home.currentMana, home.nextSummonMana));
+        GameObject unit = Assert.Single(TakenHomeNodes()).GetUnit();
+        Assert.Equal(home.connectionToClient, unit.GetComponent<Turret>().connectionToClient);
+    }
+
+    [Fact]
+    public void RefusedSummonSpendsNothing()
+    {
+        PlayerManager home = StartGame()[0];
+        Example.Click(home.connectionToClient, PointerEventData.InputButton.Right);
+        Assert.Equal((100, 10, 0), (home.currentMana, home.nextSummonMana, TakenHomeNodes().Length));
+
+        home.currentMana = 5;
+        Example.Click(home.connectionToClient, PointerEventData.InputButton.Left);
+        Assert.Equal((5, 10, 0), (home.currentMana, home.nextSummonMana, TakenHomeNodes().Length));
+
+        // Four nodes a side: the fifth summon finds none free.
+        home.currentMana = 1000;
+        for (int i = 0; i < 5; i++)
+        {
+            Example.Click(home.connectionToClient, PointerEventData.InputButton.Left);
+        }
+        Assert.Equal((900, 50, 4), (home.currentMana, home.nextSummonMana, TakenHomeNodes().Length));
+    }
+
+    [Fact]
+    public void TurretShootsFirstEnemyOfItsSideUntilNoneIsLeft()
+    {
+        PlayerManager home = StartGame()[0];
+        Example.Click(home.connectionToClient, PointerEventData.InputButton.Left);
+        Turret turret = TakenHomeNodes()[0].GetUnit().GetComponent<Turret>();
+        Run(2.6f);
+        Enemy target = Spawner.homeEnemies[0].GetComponent<Enemy>();
+        Assert.Equal(target.transform, turret.target);
+
+        // The away enemy spawned with it has no turret: only poison hurts it.
+        Enemy twin = Spawner.awayEnemies[0].GetComponent<Enemy>();
+        List<float> hits = new List<float>();
+        for (float time = 0f; time < 2f; time += Example.FrameTime)
+        {
+            float before = twin.health - target.health;
+            MonoBehaviour.RunFrame(Example.FrameTime);
+            if (twin.health - target.health > before)
+            {
+                hits.Add(twin.health - target.health - before);
+            }
+        }
+        // Three shots a second, each two bullets as for a Mirror host.
+        Assert.InRange(hits.Count, 5, 7);
+        Assert.All(hits, hit => Assert.Equal(2f * turret.attackDamage, hit, 3));
+        Vector3 pivot = turret.rotatePivot.rotation.eulerAngles;
+        float yaw = Quaternion.LookRotation(target.transform.position - turret.transform.position).eulerAngles.y;
+        Assert.Equal((0f, 0f), (pivot.x, pivot.z));
+        Assert.InRange(pivot.y, yaw - 2f, yaw + 2f);
+
+        foreach (GameObject enemy in Spawner.homeEnemies.ToArray())
+        {
+            enemy.GetComponent<Enemy>().HandleDestroyEnemy();
+        }
+        Run(0.5f);
+        Assert.True(turret.target == null);
     }
 }
