@@ -49,11 +49,12 @@ public static class Example
     // The player clicks the summoner that it owns.
     public static void Click(NetworkConnection player, PointerEventData.InputButton button)
     {
-        foreach (GameObject summoner in GameObject.FindGameObjectsWithTag("summoner"))
+        foreach (GameObject summonerObject in GameObject.FindGameObjectsWithTag("summoner"))
         {
-            if (summoner.GetComponent<SummonManager>().connectionToClient == player)
+            SummonManager summoner = summonerObject.GetComponent<SummonManager>();
+            if (summoner.connectionToClient == player)
             {
-                summoner.GetComponent<SummonManager>().OnPointerClick(new PointerEventData { button = button });
+                summoner.OnPointerClick(new PointerEventData { button = button });
             }
         }
     }
