@@ -49,6 +49,11 @@ public class Enemy : NetworkBehaviour
 
     public void HandleHit(float damage)
     {
+        // Already killed this frame: no second kill or payment.
+        if (health <= 0)
+        {
+            return;
+        }
         health = health - damage;
         if (health <= 0)
         {
