@@ -89,7 +89,7 @@ public class Enemy : NetworkBehaviour
         // has that side.
         PlayerManager player = NetworkServer.connections.Where((x) => x.Value.identity != null).Where((x) => x.Value.identity.GetComponent<PlayerManager>().isHomePlayer == isHome).First().Value.identity.GetComponent<PlayerManager>();
         // Each kill, by hit, poison or reaching the end, adds 15 mana.
-        player.currentMana = (player.currentMana + 15);
+        player.currentMana = player.currentMana + 15;
     }
 
 }

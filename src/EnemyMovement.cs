@@ -50,27 +50,26 @@ public class EnemyMovement : NetworkBehaviour
         // number of waypoints.
         if (waypointIndex == HomeWaypoints.points.Length - 1)
         {
-            GameManager gamesManager = GameManager.Instance;
             if (isHome)
             {
-                gamesManager.homeLives = (gamesManager.homeLives - 1);
+                gameManager.homeLives = gameManager.homeLives - 1;
                 // Exactly zero ends the game; lives keep dropping below zero afterwards without a
                 // second end call.
-                if (gamesManager.homeLives == 0)
+                if (gameManager.homeLives == 0)
                 {
-                    gamesManager.HandleGameEnd(false);
+                    gameManager.HandleGameEnd(false);
                 }
             }
             else
             {
-                gamesManager.awayLives = (gamesManager.awayLives - 1);
-                if (gamesManager.awayLives == 0)
+                gameManager.awayLives = gameManager.awayLives - 1;
+                if (gameManager.awayLives == 0)
                 {
-                    gamesManager.HandleGameEnd(true);
+                    gameManager.HandleGameEnd(true);
                 }
             }
 
-            (gameObject.GetComponent<Enemy>()).HandleDestroyEnemy();
+            gameObject.GetComponent<Enemy>().HandleDestroyEnemy();
             return;
         }
 
