@@ -30,7 +30,7 @@ public class Enemy : NetworkBehaviour
     void Update()
     {
         HandlePoison();
-        // healthUI,on gÃ¼ncellemesi
+        // healthUI,on güncellemesi
         healthBar.fillAmount = health / maxHealth;
     }
 
